@@ -36,6 +36,7 @@ public class UI_C_RampDiagnosticController : MonoBehaviour
         //eventleri gameccontrollera abone ediyoruz
         JaldeRexSingleton<GameController>.Instance.OnDiagnosticScannerSelected += GameController_OnDiagnosticScannerSelected;
         GameController.OnGameQuit += GameController_OnGameQuit;
+        AbsenceTimer.OnAbsenceTimerCalculated += AbsenceTimer_OnAbsenceTimerCalculated;
     }
 
 

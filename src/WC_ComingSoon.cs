@@ -17,6 +17,7 @@ public class WC_ComingSoon : WindowController
     void Start()
     {        
         btn_Close.onClick.AddListener(CloseWindow);
+        RemoteSettings.Updated += RemoteSettingsUpdated;
 
 
     }     

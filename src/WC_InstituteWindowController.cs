@@ -502,6 +502,7 @@ public class WC_InstituteWindowController : WindowController
     /// the stored or the in-memory remainder is current.
     /// </summary>
     bool CR_running = false;
+    bool DataUptodate = false;
     void UpdateVisualData()
     {
         SimpleSQL.SimpleDataTable SDT1 = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM CompanySkillUpdate where CID=?", CurrentCompanyID);
