@@ -17,9 +17,10 @@ public class AbsenceTimer : MonoBehaviour
         GameController.OnPreparingExitGame += SaveLeaveTime;
     }
 
+    // Told on the next frame, once every part of the game has taken in the loaded company.
     void Company_OnCompanyDataLoaded(int CID)
     {
-        CalculateAbsence();
+        Invoke("CalculateAbsence", 0f);
     }
 
     void OnApplicationPause(bool pause)
