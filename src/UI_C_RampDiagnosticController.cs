@@ -286,9 +286,6 @@ public class UI_C_RampDiagnosticController : MonoBehaviour
                             if (DiagnosticResultAddCount != -1)
                             {
                                 MaterialIDList.Add(STM_RM.NeededMiscellaneousItemID);
-                                // This extra increment means each stored row uses two of the
-                                // draws. For example, a draw count of 4 stores at most 2 rows.
-                                j++;
                             }
                         }
 

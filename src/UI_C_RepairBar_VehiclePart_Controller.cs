@@ -183,7 +183,8 @@ public class UI_C_RepairBar_VehiclePart_Controller : MonoBehaviour
 
     /// <summary>
     /// Adds up the energy of all boxes. The part counts as repaired only when every box is
-    /// submitted; otherwise Repair is enabled by total energy alone.
+    /// submitted; otherwise Repair is enabled only when every box is repairable and the energy
+    /// suffices.
     /// </summary>
     private void UpdateNeededEnergyData()
     {
@@ -212,12 +213,8 @@ public class UI_C_RepairBar_VehiclePart_Controller : MonoBehaviour
         else
         {
             //toplam enerji component yapıyor enerjinin yetip yetmediğine bakıyor
-            if (EnergyTotal <= JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyEnergy) 
+            if (EnergyTotal > JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyEnergy) 
             {
-                // The per-box stock result computed above is replaced by the energy check, so
-                // missing materials do not disable the button.
-                TumMaterryaller_Repairable = true;
-            }else{
                 TumMaterryaller_Repairable = false;
             }
 

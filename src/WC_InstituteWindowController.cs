@@ -754,9 +754,9 @@ public class WC_InstituteWindowController : WindowController
                         completed.SetActive(true);
                     }
 
-                    // Skills with more than two level entries show the level progress. Others are
-                    // treated as a single learn whose button is disabled once level 1 is reached.
-                    if (SkillItem.skillLevelDataList.Count > 2)
+                    // Skills with more than one level entry show the level progress. A skill with a
+                    // single entry is a single learn whose button is disabled once level 1 is reached.
+                    if (SkillItem.skillLevelDataList.Count > 1)
                     {
                         if (NextLevelID == 1)
                         {

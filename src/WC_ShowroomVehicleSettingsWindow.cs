@@ -115,10 +115,9 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
 					GameObject NewMaterialBox = Instantiate(prefab_UsedMaterialBox, UsedMaterialsToRepair_Container);
 					NewMaterialBox.GetComponent<Image>().sprite = item.ItemImage;
 					NewMaterialBox.transform.Find("txt_UsedMaterialCount").GetComponent<Text>().text = TotalSubmitCount.ToString("N0");
-					// Each material is valued at half the gap between its max and min sell price,
-					// times the amount used. For example, max 10 and min 4 with 5 units gives 3 *
-					// 5 = 15.
-					TotalUsedMaterialPrice += ((item.SellPrice_Max - item.SellPrice_Min) / 2) * TotalSubmitCount;
+					// Each material is valued at the average of its max and min sell price, times
+					// the amount used. For example, max 10 and min 4 with 5 units gives 7 * 5 = 35.
+					TotalUsedMaterialPrice += ((item.SellPrice_Max + item.SellPrice_Min) / 2) * TotalSubmitCount;
 				}
                 MinSellPrice += TotalUsedMaterialPrice;
 				txt_AvarageMaterialPrice.text = "$ " + TotalUsedMaterialPrice.ToString ("N0");
