@@ -92,16 +92,13 @@ public class GameController : JaldeRexSingleton<GameController>
     public void RepairVehiclePart(int VPID)
     {
         int CID = SelectedCompany.CompanyDatabaseID;
-        SimpleDataTable materials = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT DR.ID, MaterialID, NeedCount, SubmitCount, ItemCount FROM DiagnosticResults as DR LEFT JOIN MiscellaneousItems as MI ON MI.ItemID = DR.MaterialID and MI.CID = DR.CID WHERE DR.CID=? and DR.VPID=?", CID, VPID);
+        SimpleDataTable materials = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT DR.ID, MaterialID, NeedCount, NeedCount - SubmitCount as Missing, ifnull(ItemCount, 0) as ItemCount FROM DiagnosticResults as DR LEFT JOIN MiscellaneousItems as MI ON MI.ItemID = DR.MaterialID and MI.CID = DR.CID WHERE DR.CID=? and DR.VPID=?", CID, VPID);
         int neededEnergy = 0;
         bool enoughMaterials = true;
         foreach (SimpleDataRow row in materials.rows)
         {
-            int needCount = int.Parse(row["NeedCount"].ToString());
-            int missing = needCount - int.Parse(row["SubmitCount"].ToString());
-            int itemCount = row["ItemCount"] == null ? 0 : int.Parse(row["ItemCount"].ToString());
-            neededEnergy += needCount * staticData.StaticMiscellaneousItemList.First(x => x.ItemID == int.Parse(row["MaterialID"].ToString())).NeededEnergyToRepair;
-            if (missing > itemCount)
+            neededEnergy += int.Parse(row["NeedCount"].ToString()) * staticData.StaticMiscellaneousItemList.First(x => x.ItemID == int.Parse(row["MaterialID"].ToString())).NeededEnergyToRepair;
+            if (int.Parse(row["Missing"].ToString()) > int.Parse(row["ItemCount"].ToString()))
             {
                 enoughMaterials = false;
             }
@@ -115,7 +112,7 @@ public class GameController : JaldeRexSingleton<GameController>
 
         foreach (SimpleDataRow row in materials.rows)
         {
-            int missing = int.Parse(row["NeedCount"].ToString()) - int.Parse(row["SubmitCount"].ToString());
+            int missing = int.Parse(row["Missing"].ToString());
             if (missing > 0)
             {
                 int itemID = int.Parse(row["MaterialID"].ToString());
