@@ -66,6 +66,10 @@ public static class SceneBuilder
         diagnosticPanel.prefab_DiagnosticScannerBox = Prefab<UI_C_DiagnosticScannerBox>("DiagnosticScannerBox").gameObject;
         var repairBar = Prefab<UI_C_RepairBar_VehiclePart_Controller>("RepairBar_VehiclePart");
         repairBar.prefab_NeededMaterialBox = Prefab<UI_C_RepairingMaterialBox>("NeededMaterialBox").gameObject;
+        foreach (Button button in new[] { repairBar.btn_VehiclePartRepaired, repairBar.btn_VehiclePartRepair, repairBar.btn_LearnSkill })
+        {
+            button.gameObject.SetActive(false);
+        }
         var repairPanel = ramp.AddComponent<UI_C_VehicleOnRampPanel_Repair>();
         repairPanel.prefab_RepairBar_VehiclePart = repairBar.gameObject;
         foreach (Component c in new Component[] { diagnostic, diagnosticPanel, repairPanel, ramp.AddComponent<UI_C_VehicleOnRampPanel_SendToVehicleShowroom>() })
@@ -102,6 +106,8 @@ public static class SceneBuilder
             settings.prefab_UsedMaterialBox = Engine.MakePrefab(new GameObject("UsedMaterialBox"));
             settings.prefab_UsedMaterialBox.AddComponent<Image>();
             Child<Text>(settings.prefab_UsedMaterialBox.transform, "txt_UsedMaterialCount");
+            Wire(settings, Child(settings.Container.transform, "SpeedUpPanel").transform, "txt_ReduceValue", "txt_SpeedUpTimer", "txt_SpeedUpValue", "btn_ReduceSellTime");
+            Wire(settings, Child(settings.Container.transform, "SellItemBonusPanel").transform, "Item_1", "Item_2", "Item_3", "Item_4", "Item_5");
         }
         else if (window is WC_InstituteWindowController institute)
         {
@@ -116,12 +122,15 @@ public static class SceneBuilder
             Child<Button>(bar.transform, "btn_StartLearningSkill");
             Child<Text>(bar.transform, "btn_StartLearningSkill/txt_UpgradeText");
 
+            Wire(institute, Child(institute.Container.transform, "SkillRunningUpdateContainer").transform, "SkillRunningSpeedUpPanel", "txt_UpdateName", "img_SkillImage", "txt_SkillUpdateTimer");
+            Wire(institute, institute.SkillRunningSpeedUpPanel.transform, "btn_ReduceSkillTime", "txt_SpeedUpTimer", "txt_SpeedUpValue", "txt_ReduceValue");
             institute.IntituteSubPageMenu = Child(institute.Container.transform, "IntituteSubPageMenu");
             institute.IntituteSubPages = Child(institute.Container.transform, "IntituteSubPages");
             for (int i = 0; i < InstitutePages.Length; i++)
             {
                 Button menuItem = Child<Button>(institute.IntituteSubPageMenu.transform, "btn_" + InstitutePages[i]);
                 GameObject page = Child(institute.IntituteSubPages.transform, "Page_" + InstitutePages[i]);
+                page.SetActive(i == 0);
                 institute.GetType().GetField("SV_Container_" + InstitutePages[i]).SetValue(institute, Child(page.transform, "SV_Container_" + InstitutePages[i]).transform);
                 Text menuName = Child<Text>(menuItem.transform, "txt_Name");
                 menuName.text = InstitutePages[i];
@@ -148,12 +157,12 @@ public static class SceneBuilder
         return component;
     }
 
-    /// <summary>Gives every empty inspector reference of a component an object of its own, named after the field.</summary>
-    static void Wire(Component component, Transform under)
+    /// <summary>Gives every empty inspector reference of a component (or only the named ones) an object of its own, named after the field.</summary>
+    static void Wire(Component component, Transform under, params string[] only)
     {
         foreach (FieldInfo f in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
-            if (f.GetValue(component) != null || f.Name.StartsWith("prefab_"))
+            if (f.GetValue(component) != null || f.Name.StartsWith("prefab_") || only.Length > 0 && !only.Contains(f.Name))
             {
                 continue;
             }

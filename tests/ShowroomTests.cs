@@ -26,7 +26,7 @@ public class ShowroomTests
         Assert.Equal("8:19", Text(Settings + "txt_VehicleSellCountdown"));
         Assert.Null(Find(Settings + "btn_SellVehicle"));
         PlayerPrefs.SetInt("Diamonds", 1);
-        scene.Run("click " + Settings + "btn_ReduceSellTime", "wait 0.1");
+        scene.Run("click " + Settings + "SpeedUpPanel/btn_ReduceSellTime", "wait 0.1");
         Assert.Equal("4:09", Text(Settings + "txt_VehicleSellCountdown"));
         Assert.Equal(0, PlayerPrefs.GetInt("Diamonds"));
 
