@@ -140,13 +140,17 @@ public class UI_C_RepairBar_VehiclePart_Controller : MonoBehaviour
                         Invoke("UpdateNeededEnergyData", 0.25f);
 
                         //tiklayinca calısacak olan
+                        btn_VehiclePartRepair.onClick.RemoveAllListeners();
                         btn_VehiclePartRepair.onClick.AddListener(() => {
                             JaldeRexSingleton<GameController>.Instance.RepairVehiclePart(VPID);
                         });
                     }
                 }
 
-        // Each call subscribes again; OnDestroy removes one subscription of each.
+        // Removed first so a bar filled again holds one subscription of each, which OnDestroy removes.
+        JaldeRexSingleton<GameController>.Instance.SelectedCompany.OnCompanyEnergyChanged -= GameController_Instance_SelectedCompany_OnCompanyEnergyChanged;
+        JaldeRexSingleton<GameController>.Instance.SelectedCompany.OnVehiclePartRepaired -= GameController_Instance_SelectedCompany_OnVehiclePartRepaired;
+        JaldeRexSingleton<GameController>.Instance.SelectedCompany.OnMiscellaneousItemCountChange -= GameController_Instance_SelectedCompany_OnMiscellaneousItemCountChange;
         JaldeRexSingleton<GameController>.Instance.SelectedCompany.OnCompanyEnergyChanged += GameController_Instance_SelectedCompany_OnCompanyEnergyChanged;
         JaldeRexSingleton<GameController>.Instance.SelectedCompany.OnVehiclePartRepaired += GameController_Instance_SelectedCompany_OnVehiclePartRepaired;
         JaldeRexSingleton<GameController>.Instance.SelectedCompany.OnMiscellaneousItemCountChange += GameController_Instance_SelectedCompany_OnMiscellaneousItemCountChange;
@@ -248,6 +252,7 @@ public class UI_C_RepairBar_VehiclePart_Controller : MonoBehaviour
         {
             Destroy(child.gameObject);
         }
+        MaterialBoxes.Clear();
     }
 
     

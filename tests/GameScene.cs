@@ -16,12 +16,14 @@ using Xunit;
 /// </summary>
 public sealed class GameScene : IDisposable
 {
+    static readonly Type[] EventTypes = typeof(GameController).Assembly.GetTypes().Append(typeof(RemoteSettings)).ToArray();
+
     public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
     public GameScene(Action<GameScene> beforeStart = null)
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        foreach (Type t in typeof(GameController).Assembly.GetTypes().Append(typeof(RemoteSettings)))
+        foreach (Type t in EventTypes)
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
             {
@@ -72,6 +74,14 @@ public sealed class GameScene : IDisposable
     public static long Count(string table, string where)
     {
         return (long)Db.QueryGeneric("SELECT count(*) as N FROM " + table + " WHERE " + where).rows[0]["N"];
+    }
+
+    /// <summary>How many handlers of target the static events, the controller's and the company's hold.</summary>
+    public static int Handlers(object target)
+    {
+        var events = EventTypes.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)).Select(f => f.GetValue(null)))
+            .Concat(new object[] { Game, Game.SelectedCompany }.SelectMany(o => o.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Select(f => f.GetValue(o))));
+        return events.OfType<Delegate>().SelectMany(d => d.GetInvocationList()).Count(d => d.Target == target);
     }
 
     public static GameObject Find(string path) { return GameObject.Find(path); }

@@ -39,6 +39,25 @@ public class RepairTests
     }
 
     [Fact]
+    public void Repair_ABarFilledAgainKeepsOneSetOfBoxesRepairsOnceAndLetsGoOfTheCompanyWhenDestroyed()
+    {
+        using var scene = new GameScene();
+        var bar = Bar(scene, 7);
+        bar.AddRepairBarData(7);
+        scene.Run("wait 0.3");
+
+        Assert.Equal(2, bar.MaterialBoxes.Count);
+        Assert.Equal("12", bar.txt_VehiclePartRepairButtonEnergyCount.text);
+        Assert.Equal(3, Handlers(bar));
+        scene.Run("click Ramp_1/Repair_ScrollView_Content/RepairBar_VehiclePart_7/btn_VehiclePartRepair", "wait 0.2");
+        Assert.Equal(88, Value("SELECT Energy as V FROM Companys WHERE CID=1"));
+
+        UnityEngine.Object.Destroy(bar.gameObject);
+        scene.Run("wait 0.1");
+        Assert.Equal(0, Handlers(bar));
+    }
+
+    [Fact]
     public void Repair_IsNotClickableWhileAMaterialIsShortInStock()
     {
         using var scene = new GameScene();
