@@ -18,15 +18,15 @@ public class UI_C_Showroom_Tab_Vehicles : MonoBehaviour
             Destroy(go.gameObject);
         }
         string queryparam1 = "";
-        // VehiclePrice sums part prices per vehicle; the group by VP.VID keeps one row per vehicle
-        // that has parts.
+        // VehiclePrice sums part prices per vehicle; the group by VSS.VID keeps one row per showroom
+        // vehicle, with parts or without.
         queryparam1 += "SELECT V.VID, VehicleTypeID, VehicleColorID, VSSID, SellPrice, SecondsToSell, SecondsToSellLeft, SUM(VehiclePartPrice) as VehiclePrice";
         queryparam1 += " FROM VehicleShowroomSlot as VSS";
         queryparam1 += " Left Join Vehicles as V ON VSS.VID = V.VID";
         queryparam1 += " Left Join VehicleParts as VP ON VSS.VID = VP.VID ";
         // The CID filter sits on the joined Vehicles row, so slots without a matching vehicle drop
         // out.
-        queryparam1 += " WHERE V.CID = ? group by VP.VID";
+        queryparam1 += " WHERE V.CID = ? group by VSS.VID";
         var showroomSlotsTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric(queryparam1,
            JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID);
 

@@ -52,12 +52,14 @@ public class UI_C_Showroom_UpgradeSpace_Retail : MonoBehaviour
     {
         var upgradePrice = GameSettings.GetShowroomUpgradePrice(NextRetailSpace);
 
-        // Money is taken before the update; if the update returns -1 the bar is not refreshed.
+        // Money is taken before the update; if the update returns -1 it is refunded and the bar is
+        // not refreshed.
         bool success = JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(upgradePrice,"Upgrade Showroom (" + NextRetailSpace + ") ");
         if (success)
         {
             var queryresult = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("UPDATE VehicleShowroom SET RetailSpace=? WHERE CID=?", NextRetailSpace, JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID);
             if (queryresult != -1) UpdateUpgradeBar();
+            else JaldeRexSingleton<GameController>.Instance.SelectedCompany.AddMoney(upgradePrice, "Refund Upgrade Showroom (" + NextRetailSpace + ") ");
         }
     }
 }

@@ -65,6 +65,11 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
         LastVehiclePrice = GameSettings.GetLastVehiclePrice();
 	}
 
+    private void OnDestroy()
+    {
+        ShowroomController.OnShowroomVehicleSettingsClicked -= ShowroomController_OnShowroomVehicleSettingsClicked;
+    }
+
 	private void ShowroomController_OnShowroomVehicleSettingsClicked(int VehicleID)
 	{
         SpeedUpPanel.SetActive(false);
@@ -138,7 +143,8 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
 			VehicleSellPriceChanged( CurrentSellPrice );
 
             // Only Item_1 is left as it was. Items 2 to 5 are reset and then turned on again to
-            // match the rows already stored for this vehicle.
+            // match the rows already stored for this vehicle, or, with none stored, the count for
+            // the default price.
             SellItemBonusPanel.SetActive(true);
             Item_2.SetActive(false);
             Item_3.SetActive(false);
@@ -146,7 +152,8 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
             Item_5.SetActive(false);
 
             SimpleSQL.SimpleDataTable CheckMiscItems = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM MiscellaneousItemsVehicleInfo WHERE VID =?",VehicleID);
-            CurrentRandomItemCount = CheckMiscItems.rows.Count;
+            if (CheckMiscItems.rows.Count > 0)
+                CurrentRandomItemCount = CheckMiscItems.rows.Count;
             if(CurrentRandomItemCount > 0)
             {
                 for(int j = 1; j <= CurrentRandomItemCount; j++)
@@ -215,6 +222,7 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
 			}
 			else
 			{
+				SW = null;
 				sld_VehicleSellPriceSlider.gameObject.SetActive(true);
 				// Clear the old handlers before adding new ones, so each slider move or click
 				// fires only once per opening.

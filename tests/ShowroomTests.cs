@@ -59,6 +59,26 @@ public class ShowroomTests
         Assert.Equal("Family Sedan", Text("Showroom/VehicleList_Container/VehicleSellBar/txt_VehicleName"));
         scene.Run("click Showroom/VehicleList_Container/VehicleSellBar/btn_VehicleSettings");
         Assert.True(IsOpen("WC_ShowroomVehicleSettingsWindow"));
+
+        Db.Execute("INSERT INTO Vehicles (VID, CID, VehicleTypeID, VehicleColorID) VALUES (10, 1, 1, 0), (11, 1, 2, 0)");
+        Db.Execute("INSERT INTO VehicleShowroomSlot (CID, VSID, VID) VALUES (1, 1, 10), (1, 1, 11)");
+        scene.Run("send Showroom UpdateVehicleList", "wait 0.1");
+        Assert.Equal(3, list.childCount);
+    }
+
+    [Fact]
+    public void ShowroomSale_UnmovedPriceStoresItsBonusItems_AndAVehicleNotForSaleDropsTheOthersCountdown()
+    {
+        using var scene = new GameScene();
+        Db.Execute("INSERT INTO Vehicles (VID, CID, VehicleTypeID, VehicleColorID) VALUES (12, 1, 2, 0)");
+        Db.Execute("INSERT INTO VehicleParts (VPID, CID, VID, VehiclePartTypeID, VehiclePartPrice, VehiclePartStatus) VALUES (20, 1, 12, 1, 2000, 1)");
+        Db.Execute("INSERT INTO VehicleShowroomSlot (CID, VSID, VID) VALUES (1, 1, 12)");
+        scene.Run("send GameController On_ShowroomVehicleSettingsClicked 12", "click " + Settings + "btn_SellVehicle");
+        Assert.Equal(5, Count("MiscellaneousItemsVehicleInfo", "VID=12"));
+
+        scene.Run("send GameController On_ShowroomVehicleSettingsClicked 12", "send GameController On_ShowroomVehicleSettingsClicked 2", "wait 201");
+        Assert.Equal(0, Count("Vehicles", "VID=12"));
+        Assert.True(IsOpen("WC_ShowroomVehicleSettingsWindow"));
     }
 
     [Fact]
