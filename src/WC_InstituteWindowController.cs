@@ -89,6 +89,15 @@ public class WC_InstituteWindowController : WindowController
         }
     }
 
+    private void OnDestroy()
+    {
+        InstituteController.OnInstituteClicked -= InstituteController_OnInstituteClicked;
+        Company.OnCompanyDataLoaded -= Company_OnCompanyDataLoaded;
+        AbsenceTimer.OnAbsenceTimerCalculated -= AbsenceTimer_OnAbsenceTimerCalculated;
+        InstituteController.OnOpenSkillLearnTabClicked -= InstituteController_OnOpenSkillLearnTabClicked;
+        GameController.OnPreparingExitGame -= GameController_OnPreparingExitGame;
+    }
+
     private void GameController_OnPreparingExitGame()
     {
         // Nothing is saved before a company has been loaded.
@@ -176,6 +185,7 @@ public class WC_InstituteWindowController : WindowController
         {
             CurrentRunningSkillUpdateDurationLeft = float.Parse(SDT1.rows[0]["DurationLeft"].ToString());
             var SkillID = int.Parse(SDT1.rows[0]["SkillID"].ToString());
+            CurrentRunningSkillID = SkillID;
             CurrentRunningSkillCategoryID = int.Parse(SDT1.rows[0]["SkillCategoryID"].ToString());
             // IntValue is the time away, subtracted from the saved remainder and clamped at zero.
             // Example: 300 s saved and 420 s away gives 0, and the timer below then completes the
@@ -265,8 +275,10 @@ public class WC_InstituteWindowController : WindowController
                     }
                     else
                     {
-                        // On success the lists are marked stale. UpdateVisualData then finds the
-                        // new row and switches to the running view.
+                        // On success the training runs and the lists are marked stale.
+                        // UpdateVisualData then finds the new row and switches to the running view.
+                        CurrentRunningSkillID = SkillItem.DiagnosticScannerID;
+                        CurrentRunningSkillUpdateDurationLeft = SkillItem.Learn_Duration;
                         DataUptodate = false;
                     }
                     UpdateVisualData();
@@ -286,14 +298,13 @@ public class WC_InstituteWindowController : WindowController
                     }
                     else
                     {
+                        CurrentRunningSkillID = SkillItem.DiagnosticScannerID;
+                        CurrentRunningSkillUpdateDurationLeft = SkillItem.Learn_Duration;
                         DataUptodate = false;
                     }
                     UpdateVisualData();
                 }
             }
-
-            CurrentRunningSkillID = SkillItem.DiagnosticScannerID;
-            CurrentRunningSkillUpdateDurationLeft = SkillItem.Learn_Duration;
         }
 
     }
@@ -321,9 +332,6 @@ public class WC_InstituteWindowController : WindowController
         // charged or started.
         if (SkillInformation != null)
         {
-            CurrentRunningSkillID = NextLevelID;
-            CurrentRunningSkillUpdateDurationLeft = SkillInformation.Duration;
-
             if (SkillInformation.Diamond > 0)
             {
                 if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(SkillInformation.Diamond, "UpdateSkill " + SkillItem.SkillName + " " + NextLevelID))
@@ -340,6 +348,8 @@ public class WC_InstituteWindowController : WindowController
                     }
                     else
                     {
+                        CurrentRunningSkillID = SkillItem.SkillID;
+                        CurrentRunningSkillUpdateDurationLeft = SkillInformation.Duration;
                         DataUptodate = false;
                     }
                     UpdateVisualData();
@@ -359,6 +369,8 @@ public class WC_InstituteWindowController : WindowController
                     }
                     else
                     {
+                        CurrentRunningSkillID = SkillItem.SkillID;
+                        CurrentRunningSkillUpdateDurationLeft = SkillInformation.Duration;
                         DataUptodate = false;
                     }
                     UpdateVisualData();

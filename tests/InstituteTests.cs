@@ -55,6 +55,16 @@ public class InstituteTests
     }
 
     [Fact]
+    public void Institute_ATrainingSavedInAnEarlierSessionKeepsCountingAndIsSavedOnPause()
+    {
+        using var scene = new GameScene();
+        Db.Execute("INSERT INTO CompanySkillUpdate (CID, SkillID, SkillLevel, UpdateDuration, DurationLeft, SkillCategoryID) VALUES (1, 1, 2, 120, 100, 1)");
+        scene.Run("pause", "resume", "wait 10", "pause");
+
+        Assert.InRange(Value("SELECT DurationLeft as V FROM CompanySkillUpdate WHERE CID=1 and SkillID=1").Value, 88, 91);
+    }
+
+    [Fact]
     public void Institute_ASkillWithTwoLevelsOffersItsSecondLevel_AndUnmetNeedsDisableLearning()
     {
         using var scene = new GameScene();
