@@ -109,6 +109,9 @@ public class UI_C_DiagnosticScannerBox : MonoBehaviour
 
         }
         // Buying and count changes both go to one handler, which redraws the stock and buttons.
+        // Removed first so a card updated again holds one subscription of each.
+        JaldeRexSingleton<GameController>.Instance.OnDiagnosticScannerBuyed -= Instance_OnDiagnosticScannerCountChange;
+        JaldeRexSingleton<GameController>.Instance.OnDiagnosticScannerCountChange -= Instance_OnDiagnosticScannerCountChange;
         JaldeRexSingleton<GameController>.Instance.OnDiagnosticScannerBuyed += Instance_OnDiagnosticScannerCountChange;
         JaldeRexSingleton<GameController>.Instance.OnDiagnosticScannerCountChange += Instance_OnDiagnosticScannerCountChange;
     }

@@ -67,6 +67,10 @@ public class WC_BuyDiagnosticScannerWindow : WindowController
                 Text Diamond_txt_Cost = DiagnosticScannerPriceItem.transform.Find("txt_DiamondCost").GetComponent<Text>();
                 Diamond_txt_Cost.text = (DiagnosticScannerItem.UseCount * DiagnosticScannerItem.PriceDiamonds).ToString("N0");
             }
+            else
+            {
+                continue;
+            }
 
             Button btn_DiagnosticScannerPrice = DiagnosticScannerPriceItem.GetComponent<Button>();
             // The foreach variable is scoped to each pass, so every button keeps its own pack.
@@ -82,6 +86,11 @@ public class WC_BuyDiagnosticScannerWindow : WindowController
         OpenWindow();
     }
 
+    private void OnDestroy()
+    {
+        GameController.OnDiagnosticScannerBuyClicked -= GameController_OnDiagnosticScannerBuyClicked;
+    }
+
     void BuyDiagnosticScannerPriceClicked(StaticDiagnosticScanner SDS, DiagnosticScannerPrice DSP)
     {
         SimpleSQL.SimpleDataTable dt = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM DiagnosticScanner where CID=? and DiagnosticID=?", JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID, SDS.DiagnosticScannerID);
@@ -92,7 +101,8 @@ public class WC_BuyDiagnosticScannerWindow : WindowController
         // Otherwise nothing is charged.
         if (RecordCount > 0)
         {
-            if (DSP.PriceDiamonds > 0)
+            // As in the list, the money price goes first: a pack with both prices is paid in money.
+            if (DSP.PriceMoney <= 0 && DSP.PriceDiamonds > 0)
             {
                 // The cast to int drops any fraction of the diamond total. The same value is used
                 // for the refund, so the charge and the refund match.

@@ -58,6 +58,12 @@ public class DiagnosticTests
         Assert.True(IsOpen("WC_InstituteWindowController"));
 
         Assert.False(Card(3, false, 0).gameObject.activeSelf);
+
+        empty.UpdateData(Scanner(1), 1, 0);
+        Assert.Equal(2, Handlers(empty));
+        UnityEngine.Object.Destroy(empty.gameObject);
+        scene.Run("wait 0.1");
+        Assert.Equal(0, Handlers(empty));
     }
 
     [Fact]
@@ -75,6 +81,20 @@ public class DiagnosticTests
         Assert.Equal(9900, Value("SELECT Money as V FROM Companys WHERE CID=1"));
         Assert.Equal(7, Value("SELECT DiagnosticCount as V FROM DiagnosticScanner WHERE CID=1 and DiagnosticID=1"));
         Assert.False(IsOpen("WC_BuyDiagnosticScannerWindow"));
+    }
+
+    [Fact]
+    public void BuyScanner_APackWithBothPricesIsPaidInMoney_AndOneWithNoPriceIsLeftOut()
+    {
+        using var scene = new GameScene();
+        Scanner(1).DiagnosticScannerPriceList[0].PriceDiamonds = 1;
+        Scanner(1).DiagnosticScannerPriceList.Add(new DiagnosticScannerPrice { UseCount = 1 });
+        PlayerPrefs.SetInt("Diamonds", 10);
+        scene.Run("send GameController BuyDiagnosticScannerClicked 1", "click " + Buy + "Container_Money/DiagnosticPricePack_Money_1");
+
+        Assert.Equal(9900, Value("SELECT Money as V FROM Companys WHERE CID=1"));
+        Assert.Equal(10, PlayerPrefs.GetInt("Diamonds"));
+        Assert.Equal(7, Value("SELECT DiagnosticCount as V FROM DiagnosticScanner WHERE CID=1 and DiagnosticID=1"));
     }
 
     [Fact]
