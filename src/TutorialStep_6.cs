@@ -36,8 +36,10 @@ public class TutorialStep_6 : TutorialWindowController
     //***
     public override void TutorialStepCompleted()
     {
-        // Detach the handler before advancing so later collection events cannot reach this window.
+        // Detach the handlers before advancing so later collection or warning events cannot reach
+        // this window.
         GameController.OnVehicleAllPartsCollected -= GameController_OnVehicleAllPartsCollected;
+        GameController.OnMiscellaneousItemsFoundWarningShow -= GameController_OnMiscellaneousItemsFoundWarningShow;
         base.TutorialStepCompleted();
     }
 
@@ -46,8 +48,9 @@ public class TutorialStep_6 : TutorialWindowController
     //***
     public override void TutorialSkipped()
     {
-        // Skipping detaches the parts collected handler.
+        // Skipping detaches the parts collected and warning handlers.
         GameController.OnVehicleAllPartsCollected -= GameController_OnVehicleAllPartsCollected;
+        GameController.OnMiscellaneousItemsFoundWarningShow -= GameController_OnMiscellaneousItemsFoundWarningShow;
         base.TutorialSkipped();
     }
 }

@@ -22,6 +22,11 @@ public class WC_ComingSoon : WindowController
 
     }     
 
+    void OnDestroy()
+    {
+        RemoteSettings.Updated -= RemoteSettingsUpdated;
+    }
+
     void RemoteSettingsUpdated()
     {
         // Zero means no building is shown, so a remote refresh reopens only a window that is open.

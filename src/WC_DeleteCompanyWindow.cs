@@ -24,6 +24,11 @@ public class WC_DeleteCompanyWindow : WindowController
         base.Awake();
     }
 
+    private void OnDestroy()
+    {
+        GameController.OnCompanyDeleteConfirmClicked -= GameController_OnCompanyDeleteConfirmClicked;
+    }
+
     private void GameController_OnCompanyDeleteConfirmClicked(int CID)
     {
         SimpleDataTable sdt;

@@ -18,6 +18,11 @@ public class WC_SWATTeamConfiscate : WindowController
 		base.Awake();
 	}
 
+	private void OnDestroy()
+	{
+		GameController.OnSwatTeamCall -= GameController_OnSwatTeamCall;
+	}
+
 	private void GameController_OnSwatTeamCall()
 	{
 		foreach(RectTransform t in ConfiscatedItemContainer)

@@ -48,6 +48,11 @@ public class WC_UpgradeParkSlotWindow : WindowController
         btn_Upgrade_3.onClick.AddListener(() => { UpgradeToLevel(4); });
     }
 
+    private void OnDestroy()
+    {
+        GameController.OnParkSlotUpgradeClicked -= GameController_OnParkSlotUpgradeClicked;
+    }
+
     /// <summary>
     /// Costs are 1000 money for level 2, 1 diamond for level 3 and 5 diamonds for level 4. Payment
     /// is taken first, and the row is updated only when it succeeds.

@@ -47,6 +47,11 @@ public class WC_UpgradeRampSlotWindow : WindowController
         btn_Upgrade_3.onClick.AddListener(() => { UpgradeToLevel(4); });
     }
 
+    private void OnDestroy()
+    {
+        GameController.OnRampSlotUpgradeClicked -= GameController_OnRampSlotUpgradeClicked;
+    }
+
     /// <summary>
     /// Prices match the park slot window: 1000 money, then 1 diamond, then 5 diamonds. The slot row
     /// changes only after the payment call returns true.

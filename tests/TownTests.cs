@@ -89,6 +89,18 @@ public class TownTests
     }
 
     [Fact]
+    public void Windows_LetGoOfTheGamesEventsWhenDestroyed()
+    {
+        using var scene = new GameScene();
+        var windows = Find("Canvas").transform.Cast<Transform>().Select(t => t.GetComponent<WindowController>()).Where(w => w.name.StartsWith("WC_")).ToList();
+        Assert.Equal(8, windows.Count(w => Handlers(w) > 0));
+
+        windows.ForEach(w => UnityEngine.Object.Destroy(w.gameObject));
+        scene.Run("wait 0.1");
+        Assert.All(windows, w => Assert.Equal(0, Handlers(w)));
+    }
+
+    [Fact]
     public void Roads_LayFiftyTilesOnceAndRemoveThem()
     {
         using var scene = new GameScene();
