@@ -16,9 +16,9 @@ public class Controller_Oasis : JaldeRexSingleton<Controller_Oasis> {
 		base.Awake ();
 
 		//Subscribe to events
-		Company.OnCompanyDataLoaded += new Company.CompanyIntAction (Company_OnCompanyDataLoaded);
+		Company.OnCompanyDataLoaded += Company_OnCompanyDataLoaded;
 
-		GameController.OnPreparingExitGame += new GameController.GameControllerAction (GameController_OnPreparingExitGame);
+		GameController.OnPreparingExitGame += GameController_OnPreparingExitGame;
 
 	}
 

@@ -32,7 +32,7 @@ public class TutorialWindowController : WindowController
 
         // The step number comes from the third underscore part of the object name, so
         // "Tutorial_Step_12" gives 12; a shorter or non numeric name throws here.
-        TutorialStep = int.Parse(base.name.Split('_')[2].ToString());
+        TutorialStep = int.Parse(name.Split('_')[2]);
 
         txt_Title = transform.Find("Container/Window/txt_Title").GetComponent<Text>();
         btn_OK = transform.Find("Container/Window/Background_Inner/btn_OK").GetComponent<Button>();

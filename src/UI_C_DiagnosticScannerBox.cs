@@ -30,7 +30,6 @@ public class UI_C_DiagnosticScannerBox : MonoBehaviour
         txt_Duration.text = GameSettings.getFormattedSeconds(SDS.Diagnostic_Duration * VehicleLevel);
         txt_DiagnosticScannerCount.text = EquipmentCount.ToString("N0");
         img_DiagnosticScannerImage.sprite = SDS.DiagnosticScannerImage;
-        txt_DiagnosticScannerCount.text = EquipmentCount.ToString("N0");
 
         // SkillLearned must be set before UpdateData is called, because it picks which buttons
         // appear.
@@ -93,7 +92,7 @@ public class UI_C_DiagnosticScannerBox : MonoBehaviour
                 {
                     // The learn button opens the institute by invoking its building button,
                     // reusing the same open path.
-                    FindObjectOfType<UI_Institute>().GetComponent<UI_Institute>().BuildingButton.onClick.Invoke();
+                    FindObjectOfType<UI_Institute>().BuildingButton.onClick.Invoke();
                 });
 
                 btn_BuyDiagnosticScanner.gameObject.SetActive(false);

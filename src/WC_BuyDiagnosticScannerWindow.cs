@@ -111,7 +111,7 @@ public class WC_BuyDiagnosticScannerWindow : WindowController
                 // Payment is taken before stock is written. If the charge is refused, nothing else
                 // happens.
                 bool ReduceStatus = JaldeRexSingleton<GameController>.Instance.ReduceDiamond(DiamondCount, "Buy " + DSP.UseCount + " " + SDS.DiagnosticScannerName);
-                if (ReduceStatus == true)
+                if (ReduceStatus)
                 {
                     // The stock count comes from the query taken before the charge, and the
                     // purchase is added on top of it.
@@ -147,7 +147,7 @@ public class WC_BuyDiagnosticScannerWindow : WindowController
                 double MoneyCount = DSP.UseCount * DSP.PriceMoney;
 
                 bool ReduceStatus = JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(MoneyCount, "Buy " + DSP.UseCount + " " + SDS.DiagnosticScannerName);
-                if (ReduceStatus == true)
+                if (ReduceStatus)
                 {
                     // Same rules as the diamond branch, but the money total stays a double.
                     int OldDiagnosticCount = int.Parse(dt.rows[0]["DiagnosticCount"].ToString());

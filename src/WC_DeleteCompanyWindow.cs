@@ -31,8 +31,7 @@ public class WC_DeleteCompanyWindow : WindowController
 
     private void GameController_OnCompanyDeleteConfirmClicked(int CID)
     {
-        SimpleDataTable sdt;
-        sdt = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM Companys Where CID=?", CID);
+        SimpleDataTable sdt = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT * FROM Companys Where CID=?", CID);
         int _rowCount = sdt.rows.Count;
         // If no row matches, the name and buttons keep their previous state, yet the window still
         // opens.
@@ -53,9 +52,9 @@ public class WC_DeleteCompanyWindow : WindowController
         while (number == 0)
         {
             // Unity's int Random.Range excludes the max, so distractors come from 1..8, while the
-            // correct answer at 68 can be 9. Because the correct answer is already in
-            // RandomNumbers, decoys never duplicate it.
-            int _number = Random.Range(1, (9));
+            // correct answer can be 9. Because the correct answer is already in RandomNumbers,
+            // decoys never duplicate it.
+            int _number = Random.Range(1, 9);
             if (!RandomNumbers.Contains(_number))
             {
                 number = _number;
@@ -84,7 +83,7 @@ public class WC_DeleteCompanyWindow : WindowController
         txt_RandomNumber.text = correctAnswer.ToString();
 
         // Picks which of the three buttons holds the correct answer, 1 to 3 inclusive.
-        int wButton = (int)(Random.Range(1, (4)));
+        int wButton = Random.Range(1, 4);
         switch (wButton)
         {
             case 1:

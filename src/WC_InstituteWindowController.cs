@@ -224,7 +224,7 @@ public class WC_InstituteWindowController : WindowController
 
         txt_SpeedUpValue.text = GameSettings.SpeedUpValue_DiamondCost.ToString("N0");
         // The "P0" format expects a fraction: 0.25 shows as 25 %.
-        txt_ReduceValue.text = LocalizationManager.GetTranslation("ReducePercent") +" "+ GameSettings.SpeedUpValue_ReducePercent.ToString("P0") + string.Empty;
+        txt_ReduceValue.text = LocalizationManager.GetTranslation("ReducePercent") +" "+ GameSettings.SpeedUpValue_ReducePercent.ToString("P0");
         // Listeners are cleared first so loading company data again does not charge twice per
         // click.
         btn_ReduceSkillTime.onClick.RemoveAllListeners();
@@ -260,7 +260,7 @@ public class WC_InstituteWindowController : WindowController
             // zero.
             if (SkillItem.Learn_Cost_Diamond > 0)
             {
-                if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(SkillItem.Learn_Cost_Diamond, "Learn " + SkillItem.DiagnosticScannerName + string.Empty))
+                if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(SkillItem.Learn_Cost_Diamond, "Learn " + SkillItem.DiagnosticScannerName))
                 {
                     // SkillCategoryID 0 marks the training as a diagnostic tool for the timer and
                     // the running view. Both duration columns start at Learn_Duration.
@@ -286,7 +286,7 @@ public class WC_InstituteWindowController : WindowController
             }
             else
             {
-                if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(SkillItem.Learn_Cost_Money, "Learn " + SkillItem.DiagnosticScannerName + string.Empty))
+                if (JaldeRexSingleton<GameController>.Instance.SelectedCompany.RemoveMoney(SkillItem.Learn_Cost_Money, "Learn " + SkillItem.DiagnosticScannerName))
                 {
                     var result = JaldeRexSingleton<DatabaseController>.Instance.dbManager.Execute("INSERT INTO CompanySkillUpdate (CID,SkillID,SkillLevel,UpdateDuration,DurationLeft,SkillCategoryID) VALUES (?, ?, 1, ?, ?, 0)", CurrentCompanyID, SkillItem.DiagnosticScannerID, SkillItem.Learn_Duration, SkillItem.Learn_Duration);
                     if (result == -1)
@@ -401,7 +401,7 @@ public class WC_InstituteWindowController : WindowController
                 // 150 s.
                 if (CurrentRunningSkillUpdateDurationLeft >= 61)
                 {
-                    txt_SpeedUpTimer.text = LocalizationManager.GetTranslation("ReduceTime")+" " + GameSettings.getFormattedSeconds((int)(CurrentRunningSkillUpdateDurationLeft * GameSettings.SpeedUpValue_ReducePercent)) + string.Empty;
+                    txt_SpeedUpTimer.text = LocalizationManager.GetTranslation("ReduceTime")+" " + GameSettings.getFormattedSeconds((int)(CurrentRunningSkillUpdateDurationLeft * GameSettings.SpeedUpValue_ReducePercent));
                 }
 
                 if (Container.activeInHierarchy)
@@ -576,7 +576,7 @@ public class WC_InstituteWindowController : WindowController
                 //Fill Repairing List
                 foreach (StaticDiagnosticScanner SkillItem in JaldeRexSingleton<GameController>.Instance.staticData.StaticDiagnosticScannerList)
                 {
-                    var tmp_RepariSlot = (GameObject)Instantiate(prefab_RepairingSkillBar, SV_Container_DiagnosticTools);
+                    var tmp_RepariSlot = Instantiate(prefab_RepairingSkillBar, SV_Container_DiagnosticTools);
                     // Bar names carry category and ID, and diagnostic bars get a "_0" or "_1"
                     // suffix that ReOrderTransformChildList reads.
                     tmp_RepariSlot.name = "SkillBar_0_" + SkillItem.DiagnosticScannerID;
@@ -712,7 +712,7 @@ public class WC_InstituteWindowController : WindowController
 
                     // Skill bars start in the diagnostic container and are moved to their category
                     // container below.
-                    var tmp_RepariSlot = (GameObject)Instantiate(prefab_RepairingSkillBar, SV_Container_DiagnosticTools);
+                    var tmp_RepariSlot = Instantiate(prefab_RepairingSkillBar, SV_Container_DiagnosticTools);
                     tmp_RepariSlot.name = "SkillBar_" + SkillItem.SkillCategoryID+ "_" + SkillItem.SkillID;
                     tmp_RepariSlot.transform.Find("CostBackground").gameObject.SetActive(true);
                     RectTransform _RectTransform = tmp_RepariSlot.GetComponent<RectTransform>();

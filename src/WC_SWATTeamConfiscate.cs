@@ -41,7 +41,7 @@ public class WC_SWATTeamConfiscate : WindowController
 
 			// First throws if an item ID has no static entry.
 			StaticMiscellaneousItem staticItem = JaldeRexSingleton<GameController>.Instance.staticData.StaticMiscellaneousItemList.First(x => x.ItemID == ItemID);
-			if(staticItem.IllegalItem == true)
+			if(staticItem.IllegalItem)
 			{
 				GameObject ConfiscatedItemObj = Instantiate(prefab_ConfiscatedItemBar, ConfiscatedItemContainer);
 				ConfiscatedItemObj.transform.Find("txt_ItemName").GetComponent<Text>().text = staticItem.GetLocalisedItemName();

@@ -139,7 +139,7 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
             // The default price sits 25% above the floor. With a min of 750 it starts at 937.
             CurrentSellPrice = (int)(MinSellPrice * 1.25f);
 			txt_VehicleSellPrice.text = "$ " + CurrentSellPrice.ToString ("N0");
-			sld_VehicleSellPriceSlider.value = (float)CurrentSellPrice;
+			sld_VehicleSellPriceSlider.value = CurrentSellPrice;
 			VehicleSellPriceChanged( CurrentSellPrice );
 
             // Only Item_1 is left as it was. Items 2 to 5 are reset and then turned on again to
@@ -201,8 +201,8 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
                     {
                         SpeedUpPanel.SetActive(true);
                         txt_SpeedUpValue.text = GameSettings.SpeedUpValue_DiamondCost.ToString("N0");
-                        txt_ReduceValue.text = LocalizationManager.GetTranslation("ReducePercent") + " " + GameSettings.SpeedUpValue_ReducePercent.ToString("P0") + string.Empty;
-                        txt_SpeedUpTimer.text = LocalizationManager.GetTranslation("ReduceTime") + " " + GameSettings.getFormattedSeconds((int)(SW.SecondsToSellLeft * GameSettings.SpeedUpValue_ReducePercent)) + string.Empty;
+                        txt_ReduceValue.text = LocalizationManager.GetTranslation("ReducePercent") + " " + GameSettings.SpeedUpValue_ReducePercent.ToString("P0");
+                        txt_SpeedUpTimer.text = LocalizationManager.GetTranslation("ReduceTime") + " " + GameSettings.getFormattedSeconds((int)(SW.SecondsToSellLeft * GameSettings.SpeedUpValue_ReducePercent));
                         // Listeners are cleared first so that reopening the window does not stack
                         // extra handlers on the button.
                         btn_ReduceSellTime.onClick.RemoveAllListeners();
@@ -237,9 +237,6 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
 
 			}
 			OpenWindow ();	
-		}
-		else{
-
 		}
 	}
 
@@ -298,14 +295,14 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
 		if(NewValue >= MinSellPrice && NewValue <= MaxSellPrice)	//Check if still in range
 		{
 			CurrentSellPrice = (int)NewValue;
-			txt_VehicleSellPrice.text = "$ " + (NewValue).ToString ("N0");
+			txt_VehicleSellPrice.text = "$ " + NewValue.ToString ("N0");
 
             //Calculate the SellSzeconds
 
             double v = (CurrentSellPrice - MinSellPrice) / (MaxSellPrice - MinSellPrice);
             SecondsToSell = (int)Mathf.Clamp(SV.MaxSellTime * (float)v, SV.MinSellTime, SV.MaxSellTime);
 
-            txt_VehicleSellCountdown.text = GameSettings.getFormattedSeconds((int)SecondsToSell);
+            txt_VehicleSellCountdown.text = GameSettings.getFormattedSeconds(SecondsToSell);
 
 			//Update Misc Items
 			Item_2.SetActive(false);
@@ -360,8 +357,8 @@ public class WC_ShowroomVehicleSettingsWindow : WindowController
         if (SW != null)
         {
             txt_VehicleSellCountdown.text = GameSettings.getFormattedSeconds((int)SW.SecondsToSellLeft);
-            txt_SpeedUpTimer.text = LocalizationManager.GetTranslation("ReduceTime") + " " + GameSettings.getFormattedSeconds((int)(SW.SecondsToSellLeft * GameSettings.SpeedUpValue_ReducePercent)) + string.Empty;
-            if(SW.SecondsToSellLeft < 60 && SpeedUpPanel.activeInHierarchy == true)
+            txt_SpeedUpTimer.text = LocalizationManager.GetTranslation("ReduceTime") + " " + GameSettings.getFormattedSeconds((int)(SW.SecondsToSellLeft * GameSettings.SpeedUpValue_ReducePercent));
+            if(SW.SecondsToSellLeft < 60 && SpeedUpPanel.activeInHierarchy)
             {
                 SpeedUpPanel.SetActive(false);
             }
