@@ -64,7 +64,7 @@ public class UI_C_DiagnosticScannerBox : MonoBehaviour
         else
         {
             //Kontrola, zda jsou naučeny všechny potřebné skilly
-            bool CanLear = true;
+            bool CanLearn = true;
 
             // With no needed skills the scanner counts as learnable.
             if (SDS.NeededSkillList.Count >= 1)
@@ -79,12 +79,12 @@ public class UI_C_DiagnosticScannerBox : MonoBehaviour
 
                     if (SkillCount <= 0)
                     {
-                        CanLear = false;
+                        CanLearn = false;
                     }
                 }
             }
 
-            if (CanLear)
+            if (CanLearn)
             {
                 btn_LearnDiagnosticScanner.gameObject.SetActive(true);
                 btn_LearnDiagnosticScanner.onClick.RemoveAllListeners();

@@ -270,8 +270,8 @@ public class UI_C_RampDiagnosticController : MonoBehaviour
                         // Random.Range with ints excludes the upper bound, so every index
                         // 0..Count-1 is valid. An empty RepairMaterials list gives 0 and then an
                         // out-of-range index.
-                        int MatCount = UnityEngine.Random.Range(0, SVP.RepairMaterials.Count);
-                        StaticRepairMaterial STM_RM = SVP.RepairMaterials[MatCount];
+                        int MaterialIndex = UnityEngine.Random.Range(0, SVP.RepairMaterials.Count);
+                        StaticRepairMaterial STM_RM = SVP.RepairMaterials[MaterialIndex];
 
                         // Each material is stored at most once per part.
                         if (!MaterialIDList.Contains(STM_RM.NeededMiscellaneousItemID))
@@ -398,12 +398,12 @@ public class UI_C_RampDiagnosticController : MonoBehaviour
         if (JaldeRexSingleton<GameController>.Instance.ReduceDiamond(GameSettings.SpeedUpValue_DiamondCost, "Ramp:" + CurrentRampSlotID + " VehicleID:" + CurrentVehicleID + " DiagnosticSpeedUP "))
         {
             // Removes a fraction of the time left: with 0.5 as the percent, 100 s becomes 50 s.
-            float NewInvitationCountdown = CurrentRunningDiagnosticDurationLeft - (CurrentRunningDiagnosticDurationLeft * GameSettings.SpeedUpValue_ReducePercent);
+            float NewDiagnosticCountdown = CurrentRunningDiagnosticDurationLeft - (CurrentRunningDiagnosticDurationLeft * GameSettings.SpeedUpValue_ReducePercent);
             StopAllCoroutines();
-            StartCoroutine(UpdateDiagnosticTimer(NewInvitationCountdown));
+            StartCoroutine(UpdateDiagnosticTimer(NewDiagnosticCountdown));
 
             JaldeRexSingleton<SoundController>.Instance.PlaySound_InvitationRewardRecived();
-            JaldeRexSingleton<GameController>.Instance.On_DiagnosticTimeReduced(CurrentVehicleID, NewInvitationCountdown);
+            JaldeRexSingleton<GameController>.Instance.On_DiagnosticTimeReduced(CurrentVehicleID, NewDiagnosticCountdown);
         }
     }
 

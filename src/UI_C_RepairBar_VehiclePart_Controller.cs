@@ -194,7 +194,7 @@ public class UI_C_RepairBar_VehiclePart_Controller : MonoBehaviour
     {
         int EnergyTotal = 0;
         bool TumMateryaller_Repaired = true;
-        bool TumMaterryaller_Repairable = true;
+        bool TumMateryaller_Repairable = true;
         foreach (var box in MaterialBoxes)
         {
             EnergyTotal += box.NeededEnergyToRepair;
@@ -204,7 +204,7 @@ public class UI_C_RepairBar_VehiclePart_Controller : MonoBehaviour
             }
             if (!box.Repairable)
             {
-                TumMaterryaller_Repairable = false;
+                TumMateryaller_Repairable = false;
             }
         }
         txt_VehiclePartRepairButtonEnergyCount.text = EnergyTotal.ToString("N0");
@@ -219,10 +219,10 @@ public class UI_C_RepairBar_VehiclePart_Controller : MonoBehaviour
             //toplam enerji component yapıyor enerjinin yetip yetmediğine bakıyor
             if (EnergyTotal > JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyEnergy) 
             {
-                TumMaterryaller_Repairable = false;
+                TumMateryaller_Repairable = false;
             }
 
-            if (TumMaterryaller_Repairable)
+            if (TumMateryaller_Repairable)
             {
                 btn_VehiclePartRepair.interactable = true;
             }
@@ -234,8 +234,8 @@ public class UI_C_RepairBar_VehiclePart_Controller : MonoBehaviour
     }
     public void AddNeededMaterial(int DiagResultDBID)
     {
-        GameObject NeededMakaterialPrefab = Instantiate(prefab_NeededMaterialBox, NeededMaterial_Container);
-        UI_C_RepairingMaterialBox NeededMaterialBox = NeededMakaterialPrefab.GetComponent<UI_C_RepairingMaterialBox>();
+        GameObject NeededMaterialObject = Instantiate(prefab_NeededMaterialBox, NeededMaterial_Container);
+        UI_C_RepairingMaterialBox NeededMaterialBox = NeededMaterialObject.GetComponent<UI_C_RepairingMaterialBox>();
 
         NeededMaterialBox.AddMaterial(DiagResultDBID);
 

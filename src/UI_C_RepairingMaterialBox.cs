@@ -27,8 +27,8 @@ public class UI_C_RepairingMaterialBox : MonoBehaviour
         DiagResultDBID = DRDBID;
         // The LEFT JOIN leaves ItemCount null when the company holds none of the item.
         SimpleDataTable DRTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT VPID,MaterialID,NeedCount,SubmitCount,ItemCount FROM DiagnosticResults as DR Left JOIN MiscellaneousItems as MI ON DR.MaterialID = MI.ItemID  WHERE DR.ID=?", DiagResultDBID);
-        int ReaderCout = DRTable.rows.Count;
-        if (ReaderCout > 0)
+        int ReaderCount = DRTable.rows.Count;
+        if (ReaderCount > 0)
         {
             
 
@@ -64,11 +64,11 @@ public class UI_C_RepairingMaterialBox : MonoBehaviour
 
         // Reread each time so submits and stock changes show without rebuilding the box.
         SimpleDataTable DRTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric("SELECT NeedCount,SubmitCount,ItemCount FROM DiagnosticResults as DR Left JOIN MiscellaneousItems as MI ON DR.MaterialID = MI.ItemID  WHERE DR.ID=?", DiagResultDBID);
-        int ReaderCout = DRTable.rows.Count;
+        int ReaderCount = DRTable.rows.Count;
 
         // Missing stock counts as 0.
         float ItemCount = 0;
-        if (ReaderCout > 0)
+        if (ReaderCount > 0)
         {
             NeedCount = int.Parse((DRTable.rows[0]["NeedCount"]).ToString());
             SubmitCount = int.Parse((DRTable.rows[0]["SubmitCount"]).ToString());

@@ -17,24 +17,24 @@ public class UI_C_Showroom_Tab_Vehicles : MonoBehaviour
         {
             Destroy(go.gameObject);
         }
-        string queryparam1 = "";
+        string query = "";
         // VehiclePrice sums part prices per vehicle; the group by VSS.VID keeps one row per showroom
         // vehicle, with parts or without.
-        queryparam1 += "SELECT V.VID, VehicleTypeID, VehicleColorID, VSSID, SellPrice, SecondsToSell, SecondsToSellLeft, SUM(VehiclePartPrice) as VehiclePrice";
-        queryparam1 += " FROM VehicleShowroomSlot as VSS";
-        queryparam1 += " Left Join Vehicles as V ON VSS.VID = V.VID";
-        queryparam1 += " Left Join VehicleParts as VP ON VSS.VID = VP.VID ";
+        query += "SELECT V.VID, VehicleTypeID, VehicleColorID, VSSID, SellPrice, SecondsToSell, SecondsToSellLeft, SUM(VehiclePartPrice) as VehiclePrice";
+        query += " FROM VehicleShowroomSlot as VSS";
+        query += " Left Join Vehicles as V ON VSS.VID = V.VID";
+        query += " Left Join VehicleParts as VP ON VSS.VID = VP.VID ";
         // The CID filter sits on the joined Vehicles row, so slots without a matching vehicle drop
         // out.
-        queryparam1 += " WHERE V.CID = ? group by VSS.VID";
-        var showroomSlotsTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric(queryparam1,
+        query += " WHERE V.CID = ? group by VSS.VID";
+        var showroomSlotsTable = JaldeRexSingleton<DatabaseController>.Instance.dbManager.QueryGeneric(query,
            JaldeRexSingleton<GameController>.Instance.SelectedCompany.CompanyDatabaseID);
 
         int rowCount = showroomSlotsTable.rows.Count;
         for (int i = 0; i < rowCount; i++)
         {
             GameObject vsbGo = Instantiate(prefab_VehicleSellBar, VehicleList_Container);
-            UI_C_VehicleSellBar vehicleSelllBar = vsbGo.GetComponent<UI_C_VehicleSellBar>();
+            UI_C_VehicleSellBar vehicleSellBar = vsbGo.GetComponent<UI_C_VehicleSellBar>();
 
             // VID, type and colour are parsed without a null check, so a null column here throws
             // instead of defaulting.
@@ -62,7 +62,7 @@ public class UI_C_Showroom_Tab_Vehicles : MonoBehaviour
 
             StaticVehicle staticVehicle = JaldeRexSingleton<GameController>.Instance.getStaticVehicleData(VehicleTypeID);
 
-            vehicleSelllBar.setVehicleSellBar(
+            vehicleSellBar.setVehicleSellBar(
                 VID,
                 VehicleColorID,
                 staticVehicle,
@@ -81,7 +81,7 @@ public class UI_C_Showroom_Tab_Vehicles : MonoBehaviour
                 .FirstOrDefault(x => x.VehicleID == VID);
             if (sellWorker != null)
             {
-                vehicleSelllBar.addShowroomSellWorker(sellWorker);
+                vehicleSellBar.addShowroomSellWorker(sellWorker);
             }
 
         }

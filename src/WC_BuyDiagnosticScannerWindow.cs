@@ -34,13 +34,13 @@ public class WC_BuyDiagnosticScannerWindow : WindowController
         // The window is reused for every scanner, so the previous packs are removed first. Destroy
         // takes effect at the end of the frame, so old children still count in the containers
         // until then.
-        foreach (Transform portal in Container_Money)
+        foreach (Transform child in Container_Money)
         {
-            Destroy(portal.gameObject);
+            Destroy(child.gameObject);
         }
-        foreach (Transform portal in Container_Diamond)
+        foreach (Transform child in Container_Diamond)
         {
-            Destroy(portal.gameObject);
+            Destroy(child.gameObject);
         }
 
         foreach (DiagnosticScannerPrice DiagnosticScannerItem in StaticDiagnosticScannerItem.DiagnosticScannerPriceList)

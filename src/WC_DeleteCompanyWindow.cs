@@ -44,7 +44,7 @@ public class WC_DeleteCompanyWindow : WindowController
         OpenWindow();
     }
 
-    private int RndNumbr()
+    private int DrawRandomNumber()
     {
         int number = 0;
         // Retries until it draws a value not yet used; with at most three numbers taken from
@@ -76,7 +76,7 @@ public class WC_DeleteCompanyWindow : WindowController
         btn_RandomNumberSelect_3.onClick.RemoveAllListeners();
         btn_RandomNumberSelect_3.interactable = true;
 
-        // Seeded into RandomNumbers before any decoy is drawn, so RndNumbr can never repeat it.
+        // Seeded into RandomNumbers before any decoy is drawn, so DrawRandomNumber can never repeat it.
         int correctAnswer = Random.Range(1, 10);
         RandomNumbers.Add(correctAnswer);
 
@@ -90,30 +90,30 @@ public class WC_DeleteCompanyWindow : WindowController
                 txt_RandomNumberSelect_1.text = correctAnswer.ToString();
                 btn_RandomNumberSelect_1.onClick.AddListener(delegate { DeleteCompany(CID); });
 
-                txt_RandomNumberSelect_2.text = RndNumbr().ToString();
+                txt_RandomNumberSelect_2.text = DrawRandomNumber().ToString();
                 btn_RandomNumberSelect_2.onClick.AddListener(delegate { CreateRandomButtons(CID); });
 
-                txt_RandomNumberSelect_3.text = RndNumbr().ToString();
+                txt_RandomNumberSelect_3.text = DrawRandomNumber().ToString();
                 btn_RandomNumberSelect_3.onClick.AddListener(delegate { CreateRandomButtons(CID); });
                 break;
 
             case 2:
 
-                txt_RandomNumberSelect_1.text = RndNumbr().ToString();
+                txt_RandomNumberSelect_1.text = DrawRandomNumber().ToString();
                 btn_RandomNumberSelect_1.onClick.AddListener(delegate { CreateRandomButtons(CID); });
 
                 txt_RandomNumberSelect_2.text = correctAnswer.ToString();
                 btn_RandomNumberSelect_2.onClick.AddListener(delegate { DeleteCompany(CID); });
 
-                txt_RandomNumberSelect_3.text = RndNumbr().ToString();
+                txt_RandomNumberSelect_3.text = DrawRandomNumber().ToString();
                 btn_RandomNumberSelect_3.onClick.AddListener(delegate { CreateRandomButtons(CID); });
                 break;
             case 3:
 
-                txt_RandomNumberSelect_1.text = RndNumbr().ToString();
+                txt_RandomNumberSelect_1.text = DrawRandomNumber().ToString();
                 btn_RandomNumberSelect_1.onClick.AddListener(delegate { CreateRandomButtons(CID); });
 
-                txt_RandomNumberSelect_2.text = RndNumbr().ToString();
+                txt_RandomNumberSelect_2.text = DrawRandomNumber().ToString();
                 btn_RandomNumberSelect_2.onClick.AddListener(delegate { CreateRandomButtons(CID); });
 
                 txt_RandomNumberSelect_3.text = correctAnswer.ToString();

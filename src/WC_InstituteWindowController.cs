@@ -576,25 +576,25 @@ public class WC_InstituteWindowController : WindowController
                 //Fill Repairing List
                 foreach (StaticDiagnosticScanner SkillItem in JaldeRexSingleton<GameController>.Instance.staticData.StaticDiagnosticScannerList)
                 {
-                    var tmp_RepariSlot = Instantiate(prefab_RepairingSkillBar, SV_Container_DiagnosticTools);
+                    var tmp_SkillBar = Instantiate(prefab_RepairingSkillBar, SV_Container_DiagnosticTools);
                     // Bar names carry category and ID, and diagnostic bars get a "_0" or "_1"
                     // suffix that ReOrderTransformChildList reads.
-                    tmp_RepariSlot.name = "SkillBar_0_" + SkillItem.DiagnosticScannerID;
-                    tmp_RepariSlot.transform.Find("CostBackground").gameObject.SetActive(true);
-                    RectTransform _RectTransform = tmp_RepariSlot.GetComponent<RectTransform>();
+                    tmp_SkillBar.name = "SkillBar_0_" + SkillItem.DiagnosticScannerID;
+                    tmp_SkillBar.transform.Find("CostBackground").gameObject.SetActive(true);
+                    RectTransform _RectTransform = tmp_SkillBar.GetComponent<RectTransform>();
                     _RectTransform.sizeDelta = new Vector2(0, 100);
-                    GameObject completed = tmp_RepariSlot.transform.Find("SkillCompleted").gameObject;
+                    GameObject completed = tmp_SkillBar.transform.Find("SkillCompleted").gameObject;
                     completed.SetActive(false);
-                    Image img_iconSkill = tmp_RepariSlot.transform.Find("img_Skill").GetComponent<Image>();
+                    Image img_iconSkill = tmp_SkillBar.transform.Find("img_Skill").GetComponent<Image>();
                     img_iconSkill.sprite = SkillItem.DiagnosticScannerImage;
-                    Image img_SkillCostIcon = tmp_RepariSlot.transform.Find("CostBackground/img_SkillCost").GetComponent<Image>();
-                    Text txt_SkillDuration = tmp_RepariSlot.transform.Find("CostBackground/txt_SkillDuartionValue").GetComponent<Text>();
-                    Text txt_SkillCost = tmp_RepariSlot.transform.Find("CostBackground/txt_SkillCostValue").GetComponent<Text>();
-                    Text txt_SkillName = tmp_RepariSlot.transform.Find("txt_SkillName").GetComponent<Text>();
-                    Text txt_SkillLevel = tmp_RepariSlot.transform.Find("txt_SkillLevel").GetComponent<Text>();
-                    Button Btn_Update = tmp_RepariSlot.transform.Find("btn_StartLearningSkill").GetComponent<Button>();
+                    Image img_SkillCostIcon = tmp_SkillBar.transform.Find("CostBackground/img_SkillCost").GetComponent<Image>();
+                    Text txt_SkillDuration = tmp_SkillBar.transform.Find("CostBackground/txt_SkillDuartionValue").GetComponent<Text>();
+                    Text txt_SkillCost = tmp_SkillBar.transform.Find("CostBackground/txt_SkillCostValue").GetComponent<Text>();
+                    Text txt_SkillName = tmp_SkillBar.transform.Find("txt_SkillName").GetComponent<Text>();
+                    Text txt_SkillLevel = tmp_SkillBar.transform.Find("txt_SkillLevel").GetComponent<Text>();
+                    Button Btn_Update = tmp_SkillBar.transform.Find("btn_StartLearningSkill").GetComponent<Button>();
                     Btn_Update.gameObject.SetActive(true);
-                    Text txt_updateame = tmp_RepariSlot.transform.Find("btn_StartLearningSkill/txt_UpgradeText").GetComponent<Text>();
+                    Text txt_UpdateText = tmp_SkillBar.transform.Find("btn_StartLearningSkill/txt_UpgradeText").GetComponent<Text>();
 
                     txt_SkillName.text = SkillItem.DiagnosticScannerName;
 
@@ -607,16 +607,16 @@ public class WC_InstituteWindowController : WindowController
                         // Owned tools use the shorter 80-unit row with no cost or button; rows
                         // still to learn are 100 units high.
                         _RectTransform.sizeDelta = new Vector2(0, 80);
-                        tmp_RepariSlot.transform.Find("CostBackground").gameObject.SetActive(false);
+                        tmp_SkillBar.transform.Find("CostBackground").gameObject.SetActive(false);
                         Btn_Update.gameObject.SetActive(false);
                         completed.SetActive(true);
                         txt_SkillLevel.gameObject.SetActive(false);
-                        tmp_RepariSlot.name = "SkillBar_0_" + SkillItem.DiagnosticScannerID + "_1";
+                        tmp_SkillBar.name = "SkillBar_0_" + SkillItem.DiagnosticScannerID + "_1";
                     }
                     else
                     {
 
-                        txt_updateame.text = LocalizationManager.GetTranslation("Learn");
+                        txt_UpdateText.text = LocalizationManager.GetTranslation("Learn");
                         txt_SkillLevel.gameObject.SetActive(false);
 
                         //Check if needed skills are available
@@ -663,9 +663,9 @@ public class WC_InstituteWindowController : WindowController
                         {
                             Btn_Update.gameObject.SetActive(false);
                             completed.SetActive(false);
-                            tmp_RepariSlot.transform.Find("CostBackground").gameObject.SetActive(false);
+                            tmp_SkillBar.transform.Find("CostBackground").gameObject.SetActive(false);
                         }
-                        tmp_RepariSlot.name = "SkillBar_0_" + SkillItem.DiagnosticScannerID + "_0";
+                        tmp_SkillBar.name = "SkillBar_0_" + SkillItem.DiagnosticScannerID + "_0";
                     }
                 }
 
@@ -712,23 +712,23 @@ public class WC_InstituteWindowController : WindowController
 
                     // Skill bars start in the diagnostic container and are moved to their category
                     // container below.
-                    var tmp_RepariSlot = Instantiate(prefab_RepairingSkillBar, SV_Container_DiagnosticTools);
-                    tmp_RepariSlot.name = "SkillBar_" + SkillItem.SkillCategoryID+ "_" + SkillItem.SkillID;
-                    tmp_RepariSlot.transform.Find("CostBackground").gameObject.SetActive(true);
-                    RectTransform _RectTransform = tmp_RepariSlot.GetComponent<RectTransform>();
+                    var tmp_SkillBar = Instantiate(prefab_RepairingSkillBar, SV_Container_DiagnosticTools);
+                    tmp_SkillBar.name = "SkillBar_" + SkillItem.SkillCategoryID+ "_" + SkillItem.SkillID;
+                    tmp_SkillBar.transform.Find("CostBackground").gameObject.SetActive(true);
+                    RectTransform _RectTransform = tmp_SkillBar.GetComponent<RectTransform>();
                     _RectTransform.sizeDelta = new Vector2(0, 100);
-                    GameObject completed = tmp_RepariSlot.transform.Find("SkillCompleted").gameObject;
+                    GameObject completed = tmp_SkillBar.transform.Find("SkillCompleted").gameObject;
                     completed.SetActive(false);
-                    Image img_iconSkill = tmp_RepariSlot.transform.Find("img_Skill").GetComponent<Image>();
+                    Image img_iconSkill = tmp_SkillBar.transform.Find("img_Skill").GetComponent<Image>();
                     img_iconSkill.sprite = SkillItem.SkillImage;
-                    Image img_SkillCostIcon = tmp_RepariSlot.transform.Find("CostBackground/img_SkillCost").GetComponent<Image>();
-                    Text txt_SkillDuration = tmp_RepariSlot.transform.Find("CostBackground/txt_SkillDuartionValue").GetComponent<Text>();
-                    Text txt_SkillCost = tmp_RepariSlot.transform.Find("CostBackground/txt_SkillCostValue").GetComponent<Text>();
-                    Text txt_SkillName = tmp_RepariSlot.transform.Find("txt_SkillName").GetComponent<Text>();
-                    Text txt_SkillLevel = tmp_RepariSlot.transform.Find("txt_SkillLevel").GetComponent<Text>();
-                    Button Btn_Update = tmp_RepariSlot.transform.Find("btn_StartLearningSkill").GetComponent<Button>();
+                    Image img_SkillCostIcon = tmp_SkillBar.transform.Find("CostBackground/img_SkillCost").GetComponent<Image>();
+                    Text txt_SkillDuration = tmp_SkillBar.transform.Find("CostBackground/txt_SkillDuartionValue").GetComponent<Text>();
+                    Text txt_SkillCost = tmp_SkillBar.transform.Find("CostBackground/txt_SkillCostValue").GetComponent<Text>();
+                    Text txt_SkillName = tmp_SkillBar.transform.Find("txt_SkillName").GetComponent<Text>();
+                    Text txt_SkillLevel = tmp_SkillBar.transform.Find("txt_SkillLevel").GetComponent<Text>();
+                    Button Btn_Update = tmp_SkillBar.transform.Find("btn_StartLearningSkill").GetComponent<Button>();
                     Btn_Update.gameObject.SetActive(true);
-                    Text txt_updateame = tmp_RepariSlot.transform.Find("btn_StartLearningSkill/txt_UpgradeText").GetComponent<Text>();
+                    Text txt_UpdateText = tmp_SkillBar.transform.Find("btn_StartLearningSkill/txt_UpgradeText").GetComponent<Text>();
 
                     txt_SkillName.text = SkillItem.SkillName;
 
@@ -761,7 +761,7 @@ public class WC_InstituteWindowController : WindowController
                     else
                     {
                         _RectTransform.sizeDelta = new Vector2(0, 80);
-                        tmp_RepariSlot.transform.Find("CostBackground").gameObject.SetActive(false);
+                        tmp_SkillBar.transform.Find("CostBackground").gameObject.SetActive(false);
                         Btn_Update.gameObject.SetActive(false);
                         completed.SetActive(true);
                     }
@@ -772,12 +772,12 @@ public class WC_InstituteWindowController : WindowController
                     {
                         if (NextLevelID == 1)
                         {
-                            txt_updateame.text = LocalizationManager.GetTranslation("Learn");
+                            txt_UpdateText.text = LocalizationManager.GetTranslation("Learn");
                             txt_SkillLevel.gameObject.SetActive(false);
                         }
                         else
                         {
-                            txt_updateame.text = LocalizationManager.GetTranslation("Learn")+ " -> Level: " + NextLevelID.ToString("N0");
+                            txt_UpdateText.text = LocalizationManager.GetTranslation("Learn")+ " -> Level: " + NextLevelID.ToString("N0");
                             txt_SkillLevel.gameObject.SetActive(true);
                         }
                     }
@@ -790,7 +790,7 @@ public class WC_InstituteWindowController : WindowController
                         }
                         else
                         {
-                            txt_updateame.text = LocalizationManager.GetTranslation("Learn");
+                            txt_UpdateText.text = LocalizationManager.GetTranslation("Learn");
                         }
 
                     }
@@ -830,27 +830,27 @@ public class WC_InstituteWindowController : WindowController
                     // under SV_Container_DiagnosticTools, where it was instantiated.
                     if (SkillItem.SkillCategoryID == 1)
                     {
-                        tmp_RepariSlot.transform.SetParent(SV_Container_Engine);
+                        tmp_SkillBar.transform.SetParent(SV_Container_Engine);
                     }
                     else if (SkillItem.SkillCategoryID == 2)
                     {
-                        tmp_RepariSlot.transform.SetParent(SV_Container_Battery);
+                        tmp_SkillBar.transform.SetParent(SV_Container_Battery);
                     }
                     else if (SkillItem.SkillCategoryID == 3)
                     {
-                        tmp_RepariSlot.transform.SetParent(SV_Container_Rims);
+                        tmp_SkillBar.transform.SetParent(SV_Container_Rims);
                     }
                     else if (SkillItem.SkillCategoryID == 4)
                     {
-                        tmp_RepariSlot.transform.SetParent(SV_Container_Brakes);
+                        tmp_SkillBar.transform.SetParent(SV_Container_Brakes);
                     }
                     else if (SkillItem.SkillCategoryID == 5)
                     {
-                        tmp_RepariSlot.transform.SetParent(SV_Container_Windows);
+                        tmp_SkillBar.transform.SetParent(SV_Container_Windows);
                     }
                     else if (SkillItem.SkillCategoryID == 7)
                     {
-                        tmp_RepariSlot.transform.SetParent(SV_Container_Body);
+                        tmp_SkillBar.transform.SetParent(SV_Container_Body);
                     }
                 }
                 // Further opens skip the rebuild until a purchase, completion or OpenWindow clears
