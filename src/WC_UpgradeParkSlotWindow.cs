@@ -1,9 +1,5 @@
 using UnityEngine;
-using LitJson;
-using UnityEngine.SceneManagement;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
-using SimpleSQL;
 
 /// <summary>
 /// Upgrade window for one park slot. The stored slot type is its level, 1 to 4. Buttons 1, 2 and 3

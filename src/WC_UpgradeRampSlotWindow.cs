@@ -1,9 +1,5 @@
 using UnityEngine;
-using LitJson;
-using UnityEngine.SceneManagement;
-using UnityEngine.Advertisements;
 using UnityEngine.UI; 
-using SimpleSQL;
  
 /// <summary>
 /// Upgrade window for one ramp slot, mirroring the park slot window. The stored type is the level,

@@ -94,9 +94,3 @@ namespace UnityEngine.UI
         }
     }
 }
-
-namespace UnityEngine.SceneManagement
-{
-    // Only so that `using UnityEngine.SceneManagement;` compiles: no script here loads a scene.
-    public static class SceneManager { }
-}
